@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ItemsScripts
+{
+    public class ModuleLevelBox : MonoBehaviour
+    {
+        public int id;
+    }
+}
