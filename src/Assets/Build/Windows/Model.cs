@@ -1,17 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Build.Models;
-using Relation = Build.Models.Relation;
+using Models;
+using Relation = Models.Relation;
 
 namespace Build.Laravel.Windows
 {
+    using Helper = global::Build.Helper;
+
     public static class Model
     {
         public static void Build(ModuleCollection moduleCollection, Setting setting, bool fullBuild,
             string projectSrc)
         {
-            if (fullBuild || moduleCollection.moduleObject.build == BuildEnum.FullBuild)
+            if (fullBuild || moduleCollection.moduleObject.build == Module.BuildEnum.UnBuild)
             {
                 FullBuild(moduleCollection, setting, projectSrc);
             }
@@ -25,7 +27,7 @@ namespace Build.Laravel.Windows
             moduleCollection.relationObjects.ForEach(ro =>
             {
                 //创建pivot
-                if (fullBuild || ro.build == BuildEnum.FullBuild)
+                if (fullBuild || ro.build == Relation.BuildEnum.UnBuild)
                 {
                     //真实关联
                     if (setting.moduleRelationType == Setting.ModuleRelationTypeEnum.RealRelation)
@@ -167,7 +169,7 @@ namespace Build.Laravel.Windows
             {
                 moduleCollection.relationObjects.ForEach(ro =>
                 {
-                    if (ro.build == BuildEnum.FullBuild && ro.type == Relation.TypeEnum.BelongsTo)
+                    if (ro.build == Relation.BuildEnum.UnBuild && ro.type == Relation.TypeEnum.BelongsTo)
                     {
                         nameStrings.Add(Helper.MakeSnakelike(ro.aimModuleObject.name) + "_id");
                     }
@@ -176,7 +178,7 @@ namespace Build.Laravel.Windows
 
             moduleCollection.fieldObjects.ForEach(fo =>
             {
-                if (fo.build == BuildEnum.FullBuild)
+                if (fo.build == Field.BuildEnum.UnBuild)
                 {
                     switch (fo.type)
                     {
@@ -213,7 +215,7 @@ namespace Build.Laravel.Windows
 
             moduleCollection.fieldObjects.ForEach(fo =>
             {
-                if (fo.build == BuildEnum.FullBuild)
+                if (fo.build == Field.BuildEnum.UnBuild)
                 {
                     switch (fo.type)
                     {
@@ -316,7 +318,7 @@ namespace Build.Laravel.Windows
             string castsString = "";
             fieldObjects.ForEach(fo =>
             {
-                if (fo.build == BuildEnum.FullBuild)
+                if (fo.build == Field.BuildEnum.UnBuild)
                 {
                     switch (fo.type)
                     {
@@ -338,7 +340,7 @@ namespace Build.Laravel.Windows
 
         private static string GetFieldsString(FieldObject fieldObject, ModuleObject moduleObject)
         {
-            if (fieldObject.build == BuildEnum.FullBuild)
+            if (fieldObject.build == Field.BuildEnum.UnBuild)
             {
                 switch (fieldObject.type)
                 {
@@ -380,7 +382,7 @@ namespace Build.Laravel.Windows
 
         private static string GetRealRelationString(RelationObject relationObject)
         {
-            if (relationObject.build == BuildEnum.FullBuild)
+            if (relationObject.build == Relation.BuildEnum.UnBuild)
             {
                 string sortName;
                 string relationString =
@@ -464,7 +466,7 @@ namespace Build.Laravel.Windows
 
         private static string GetMiddleRelationString(RelationObject relationObject)
         {
-            if (relationObject.build == BuildEnum.FullBuild)
+            if (relationObject.build == Relation.BuildEnum.UnBuild)
             {
                 var sortName = Helper.SortRelationModuleName(relationObject);
 
@@ -564,7 +566,7 @@ namespace Build.Laravel.Windows
             string searchString = "";
             fieldObjects.ForEach(fo =>
             {
-                if (fo.build == BuildEnum.FullBuild)
+                if (fo.build == Field.BuildEnum.UnBuild)
                 {
                     switch (fo.type)
                     {
@@ -618,7 +620,7 @@ namespace Build.Laravel.Windows
             var funcNames = new List<string>();
             relationObjects.ForEach(ro =>
             {
-                if (ro.build == BuildEnum.FullBuild)
+                if (ro.build == Relation.BuildEnum.UnBuild)
                 {
                     switch (ro.type)
                     {

@@ -1,14 +1,16 @@
 using System.Collections.Generic;
-using Build.Models;
-using Relation = Build.Models.Relation;
+using Models;
+using Relation = Models.Relation;
 namespace Build.Laravel.Windows
 {
+    using Helper = global::Build.Helper;
+
     public static class Observer
     {
         public static void Build(ModuleCollection moduleCollection, bool fullBuild, string projectSrc)
         {
             //全新建立
-            if (fullBuild || moduleCollection.moduleObject.build == BuildEnum.FullBuild)
+            if (fullBuild || moduleCollection.moduleObject.build == Module.BuildEnum.UnBuild)
             {
                 FullBuild(moduleCollection, projectSrc);
             }
@@ -16,7 +18,7 @@ namespace Build.Laravel.Windows
 
         private static void FullBuild(ModuleCollection moduleCollection, string projectSrc)
         {
-            if (moduleCollection.moduleObject.build == BuildEnum.FullBuild)
+            if (moduleCollection.moduleObject.build == Module.BuildEnum.UnBuild)
             {
                 var observerContent = "<?php" +
                                       "\n" +

@@ -7,6 +7,7 @@ using PanelScripts;
 using UnityEngine;
 using FileHelper = Build.OS.Windows.FileHelper;
 using Resource = Build.Laravel.Windows.Resource;
+using Model = Build.Laravel.Windows.Model;
 
 namespace Build.Laravel
 {

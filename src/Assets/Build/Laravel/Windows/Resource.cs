@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Build.Laravel.Windows.Models;
+using Models;
 using Build.OS.Windows;
 using UnityEngine;
 
@@ -8,6 +8,8 @@ using UnityEngine;
 /// </summary>
 namespace Build.Laravel.Windows
 {
+    using Helper = global::Build.Helper;
+
     public static class Resource
     {
         /// <summary>
@@ -18,7 +20,7 @@ namespace Build.Laravel.Windows
         /// <param name="projectSrc">项目目录</param>
         public static void Build(ModuleCollection moduleCollection, bool fullBuild, string projectSrc)
         {
-            switch (fullBuild || moduleCollection.moduleObject.build == BuildEnum.FullBuild)
+            switch (fullBuild || moduleCollection.moduleObject.build == Module.BuildEnum.UnBuild)
             {
                 case true:
                     FullBuild(moduleCollection, projectSrc);
@@ -80,7 +82,7 @@ namespace Build.Laravel.Windows
             string relationString = "";
             moduleCollection.relationObjects.ForEach(ro =>
             {
-                if (ro.build == BuildEnum.NewBuild)
+                if (ro.build == Relation.BuildEnum.UnBuild)
                 {
                     relationString += GetRelationString(ro.type, ro.aimModuleObject.name);
                 }
@@ -89,7 +91,7 @@ namespace Build.Laravel.Windows
             string fieldString = "";
             moduleCollection.fieldObjects.ForEach(fo =>
             {
-                if (fo.build == BuildEnum.NewBuild)
+                if (fo.build == Field.BuildEnum.UnBuild)
                 {
                     fieldString += GetFieldString(fo.type, fo.name, moduleCollection.moduleObject.name);
                 }

@@ -1,5 +1,5 @@
 using System.IO;
-using Build.Laravel.Windows.Models;
+using Models;
 using Build.OS.Windows;
 
 /// <summary>
@@ -7,6 +7,8 @@ using Build.OS.Windows;
 /// </summary>
 namespace Build.Laravel.Windows
 {
+    using Helper = global::Build.Helper;
+
     public static class Rule
     {
         /// <summary>
@@ -17,7 +19,7 @@ namespace Build.Laravel.Windows
         /// <param name="projectSrc">项目文件目录</param>
         public static void Build(ModuleObject moduleObject, bool fullBuild, string projectSrc)
         {
-            if (fullBuild || moduleObject.build == BuildEnum.FullBuild)
+            if (fullBuild || moduleObject.build == Module.BuildEnum.UnBuild)
             {
                 //生成文件夹
                 Directory.CreateDirectory(projectSrc + "\\app\\Rules");

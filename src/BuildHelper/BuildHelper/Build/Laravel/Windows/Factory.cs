@@ -4,11 +4,13 @@ using Models;
 
 namespace Build.Laravel.Windows
 {
+    using Helper = global::Build.Helper;
+
     public static class Factory
     {
         public static void Build(ModuleCollection moduleCollection, Setting setting, bool fullBuild, string projectSrc)
         {
-            if (fullBuild || moduleCollection.moduleObject.build == Models.Build.Scan)
+            if (fullBuild || moduleCollection.moduleObject.build == Module.BuildEnum.UnBuild)
             {
                 FullBuild(moduleCollection, setting, projectSrc);
             }
@@ -91,7 +93,7 @@ namespace Build.Laravel.Windows
         
         private static string GetRelationString(RelationObject relationObject)
         {
-            if (relationObject.build == Models.Build.Scan)
+            if (relationObject.build == Relation.BuildEnum.UnBuild)
             {
                 switch (relationObject.type)
                 {
@@ -105,7 +107,7 @@ namespace Build.Laravel.Windows
         
         private static string GetFieldString(FieldObject fo)
         {
-            if (fo.build == Models.Build.Scan)
+            if (fo.build == Field.BuildEnum.UnBuild)
             {
                 switch (fo.type)
                 {

@@ -6,6 +6,8 @@ using UnityEngine;
 
 namespace Build.Laravel.Windows
 {
+    using Helper = global::Build.Helper;
+
     public static class Migration
     {
         private static int _localSecond;
@@ -25,7 +27,7 @@ namespace Build.Laravel.Windows
 
             #endregion
             
-            if (fullBuild || moduleCollection.moduleObject.build == Models.Build.Scan)
+            if (fullBuild || moduleCollection.moduleObject.build == Module.BuildEnum.UnBuild)
             {
                 FullBuild(moduleCollection, projectSrc, setting);
             }
@@ -109,7 +111,7 @@ namespace Build.Laravel.Windows
             {
                 moduleCollection.relationObjects.ForEach(ro =>
                 {
-                    if (ro.build == Models.Build.Scan)
+                    if (ro.build == Relation.BuildEnum.UnBuild)
                     {
                         if (firstField.Length == 0)
                         {
@@ -123,7 +125,7 @@ namespace Build.Laravel.Windows
             
             moduleCollection.fieldObjects.ForEach(fo =>
             {
-                if (fo.build == Models.Build.Scan)
+                if (fo.build == Field.BuildEnum.UnBuild)
                 {
                     if (firstField.Length == 0)
                     {
@@ -196,7 +198,7 @@ namespace Build.Laravel.Windows
             {
                 relationObjects.ForEach(ro =>
                 {
-                    if (ro.original && ro.build == Models.Build.Scan)
+                    if (ro.original && ro.build == Relation.BuildEnum.UnBuild)
                     {
                         switch (ro.type)
                         {
@@ -217,7 +219,7 @@ namespace Build.Laravel.Windows
             {
                 relationObjects.ForEach(ro =>
                 {
-                    if (ro.original && ro.build == Models.Build.Scan)
+                    if (ro.original && ro.build == Relation.BuildEnum.UnBuild)
                     {
                         CreateRelationMiddleFile(ro, projectSrc);
                     }
@@ -229,7 +231,7 @@ namespace Build.Laravel.Windows
         {
             fieldObjects.ForEach(fo =>
             {
-                if (fo.build == Models.Build.Scan)
+                if (fo.build == Field.BuildEnum.UnBuild)
                 {
                     switch (fo.type)
                     {
@@ -336,7 +338,7 @@ namespace Build.Laravel.Windows
             List<string> fnList = new List<string>();
             fieldObjects.ForEach(fieldObject =>
             {
-                if (fieldObject.build == Models.Build.Scan)
+                if (fieldObject.build == Field.BuildEnum.UnBuild)
                 {
                     switch (fieldObject.type)
                     {

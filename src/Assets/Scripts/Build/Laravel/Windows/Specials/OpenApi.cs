@@ -1,9 +1,11 @@
 using System.Collections.Generic;
-using Build.Laravel.Models;
+using Models;
 using Build.OS.Windows;
 
 namespace Build.Laravel.Windows
 {
+    using Helper = global::Build.Helper;
+
     public static class OpenApi
     {
         public static void Build(ModuleCollection moduleCollection, string projectSrc)

@@ -1,13 +1,15 @@
-using Build.Laravel.Models;
+using Models;
 using Build.OS.Windows;
 
 namespace Build.Laravel.Windows
 {
+    using Helper = global::Build.Helper;
+
     public static class Policy
     {
         public static void Build(ModuleObject moduleObject, bool fullBuild, string projectSrc)
         {
-            if (fullBuild || moduleObject.build == ModuleObject.BuildSate.New)
+            if (fullBuild || moduleObject.build == Module.BuildEnum.UnBuild)
             {
                 FullBuild(moduleObject, projectSrc);
             }

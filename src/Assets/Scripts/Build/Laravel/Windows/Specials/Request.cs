@@ -1,14 +1,16 @@
 using System.Collections.Generic;
-using Build.Laravel.Models;
+using Models;
 using Build.OS.Windows;
 
 namespace Build.Laravel.Windows
 {
+    using Helper = global::Build.Helper;
+
     public static class Request
     {
         public static void Build(ModuleCollection moduleCollection, Setting setting, bool fullBuild, string projectSrc)
         {
-            if (fullBuild || moduleCollection.moduleObject.build == ModuleObject.BuildSate.New)
+            if (fullBuild || moduleCollection.moduleObject.build == Module.BuildEnum.UnBuild)
             {
                 FullBuild(moduleCollection, projectSrc);
             }
@@ -120,7 +122,7 @@ namespace Build.Laravel.Windows
             string rs = "";
             moduleCollection.relationObjects.ForEach(ro =>
             {
-                if (ro.build == RelationObject.BuildSate.New)
+                if (ro.build == Relation.BuildEnum.UnBuild)
                 {
                     rs += "\r\n" +
                           "                    '" + Helper.MakeSnakelike(ro.aimModuleObject.name) + "_id' => ['required', 'integer', new Check" +
@@ -131,7 +133,7 @@ namespace Build.Laravel.Windows
             string fs = "";
             moduleCollection.fieldObjects.ForEach(fo =>
             {
-                if (fo.build == FieldObject.BuildSate.New)
+                if (fo.build == Field.BuildEnum.UnBuild)
                 {
                     switch (fo.type)
                     {
@@ -155,7 +157,7 @@ namespace Build.Laravel.Windows
             string ats = "";
             moduleCollection.relationObjects.ForEach(ro =>
             {
-                if (ro.build == RelationObject.BuildSate.New)
+                if (ro.build == Relation.BuildEnum.UnBuild)
                 {
                     ats += "\r\n" +
                            "            '" + Helper.MakeSnakelike(ro.aimModuleObject.name) + "_id' => '" + ro.aimModuleObject.description + " ID',";
@@ -163,7 +165,7 @@ namespace Build.Laravel.Windows
             });
             moduleCollection.fieldObjects.ForEach(fo =>
             {
-                if (fo.build == FieldObject.BuildSate.New)
+                if (fo.build == Field.BuildEnum.UnBuild)
                 {
                     ats += "\r\n" +
                            "            '" + fo.name + "' => '" + fo.description + "',";
