@@ -136,6 +136,9 @@ namespace Models
 
         public static bool Delete(ModuleObject moduleObject)
         {
+            GetRelations(moduleObject.id).ForEach(ro => {
+                Relation.Delete(ro);
+            });
             SqLiteHelp connect = new SqLiteHelp();
             connect.UpdateInto("modules", new string[]{
                 "deleted_at"
@@ -143,9 +146,6 @@ namespace Models
                 DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")
             }, "id", moduleObject.id.ToString());
             connect.CloseSqlConnection();
-            GetRelations(moduleObject.id).ForEach(ro => {
-                Relation.Delete(ro);
-            });
             return true;
         }
 
