@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -20,7 +21,7 @@ namespace Example
     {
         public static string Start(string dataPath)
         {
-            if (dataPath != null) Application.dataPath = dataPath;
+            if (dataPath != null) Application.dataPath = Directory.CreateDirectory(dataPath).FullName;
             Scene.Build();
             Frames(4, 0);
             return Screen();
