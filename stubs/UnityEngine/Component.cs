@@ -39,9 +39,15 @@ namespace UnityEngine
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {
+            Detach();
+            Attach(parent);
+        }
+
+        internal void Detach()
+        {
             if (parentTransform != null) parentTransform.children.Remove(this);
             else Engine.roots.Remove(gameObject);
-            Attach(parent);
+            parentTransform = null;
         }
 
         internal void Attach(Transform parent)

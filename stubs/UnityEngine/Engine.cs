@@ -62,8 +62,7 @@ namespace UnityEngine
             foreach (var obj in doomed.ToArray())
                 if (obj is GameObject gameObject && !gameObject.destroyed)
                 {
-                    gameObject.transform.SetParent(null, false);
-                    roots.Remove(gameObject);
+                    gameObject.transform.Detach();
                     foreach (var each in Walk(gameObject)) each.destroyed = true;
                 }
             doomed.Clear();
