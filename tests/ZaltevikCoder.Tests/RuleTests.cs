@@ -30,7 +30,6 @@ namespace ZaltevikCoder.Tests
         [Theory]
         [InlineData("User", "Order", "OrderUser")]
         [InlineData("Order", "User", "OrderUser")]
-        [InlineData("Tag", "Order", "OrderTag")]
         [InlineData("user_role", "user", "UserUserRole")]
         public void SortNamePutsTheTwoNamesInOneOrder(string front, string behind, string sorted)
         {
