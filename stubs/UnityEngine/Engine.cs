@@ -80,7 +80,7 @@ namespace UnityEngine
 
         private static void Call(MonoBehaviour behaviour, string message)
         {
-            if (behaviour.destroyed || !behaviour.gameObject.activeInHierarchy) return;
+            if (!behaviour.gameObject.activeInHierarchy) return;
             var key = (behaviour.GetType(), message);
             if (!Methods.TryGetValue(key, out var method))
                 Methods[key] = method = behaviour.GetType().GetMethod(message,
