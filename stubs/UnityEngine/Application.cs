@@ -9,7 +9,8 @@ namespace UnityEngine
         /// <summary>The program's data folder; a host may point it elsewhere.</summary>
         public static string dataPath { get; set; } = AppContext.BaseDirectory.TrimEnd('/', '\\');
 
-        public static string streamingAssetsPath => dataPath + "/StreamingAssets";
+        /// <summary>The program's own StreamingAssets folder, whatever the host does with dataPath: the templates are part of the program.</summary>
+        public static string streamingAssetsPath { get; } = AppContext.BaseDirectory.TrimEnd('/', '\\') + "/StreamingAssets";
     }
 
     public static class Debug

@@ -28,10 +28,11 @@ namespace ZaltevikCoder.Tests
 
         private bool HasMigration(string suffix) => Directory.GetFiles(_root).Any(f => f.EndsWith(suffix));
 
-        /// <summary>Each shipped template file, at the path the generators insert into.</summary>
+        /// <summary>Each shipped template file, from where the program reads it once the host has moved the data folder, at the path the generators insert into.</summary>
         private void PutTemplates()
         {
-            var templates = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "Laravel", "CodeTemplate");
+            UnityEngine.Application.dataPath = _root;
+            var templates = Path.Combine(UnityEngine.Application.streamingAssetsPath, "Laravel", "CodeTemplate");
             foreach (var file in Directory.GetFiles(templates, "*", SearchOption.AllDirectories))
                 File.Copy(file, Src + "\\" + Path.GetRelativePath(templates, file).Replace('/', '\\'));
         }
