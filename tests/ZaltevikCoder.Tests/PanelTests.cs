@@ -251,5 +251,20 @@ namespace ZaltevikCoder.Tests
             Assert.DoesNotContain("(OnCompleteClick)", screen);
             Assert.Contains("buildDropdown: <IncrementBuild>", Ui.Do("press OnExitClick", "press OnButtonClick"));
         }
+
+        [Fact]
+        public void BuildKeepsEachRelationAsItWasSet()
+        {
+            Ui.Start();
+            var project = Project.New();
+            var user = NewModule(project.id, "User");
+            NewRelation(user, NewModule(project.id, "Profile"), Relation.TypeEnum.HasOne);
+            Ui.Do("press OnProjectListClick", "press OnButtonClick", "press OnBuildClick",
+                "type srcInputGameObject " + Path.Combine(Path.GetTempPath(), "shop"), "press OnFullBuildClick", "wait");
+
+            var relation = Assert.Single(Module.GetRelations(user.id));
+            Assert.Equal(Relation.TypeEnum.HasOne, relation.type);
+            Assert.Equal(Relation.BuildEnum.BuildOver, relation.build);
+        }
     }
 }

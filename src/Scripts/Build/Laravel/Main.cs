@@ -100,7 +100,8 @@ namespace Build.Laravel
                 mc.relationObjects.ForEach(ro =>
                 {
                     ro.build = Relation.BuildEnum.BuildOver;
-                    Relation.Save(ro);
+                    //只有原始关系才保存，反向的会改写它的方向和类型
+                    if (ro.original) Relation.Save(ro);
                 });
                 mc.moduleObject.build = Module.BuildEnum.BuildOver;
                 Module.Save(mc.moduleObject);
