@@ -121,7 +121,9 @@ namespace ZaltevikCoder.Tests
             Assert.Contains("'status_name' => Order::getStatusName()[$this->status],", resource);
             Assert.Contains("'paid_at_diff' => $this->paid_at ? $this->paid_at->diffForHumans() : '',", resource);
 
-            Assert.Contains("class OrdersCollection extends ResourceCollection", Read(@"\app\Http\Resources\Collections\OrdersCollection.php"));
+            var collection = Read(@"\app\Http\Resources\Collections\OrdersCollection.php");
+            Assert.Contains("use Illuminate\\Http\\Resources\\Json\\ResourceCollection;", collection);
+            Assert.Contains("class OrdersCollection extends ResourceCollection", collection);
             var controller = Read(@"\app\Http\Controllers\Api\OrdersController.php");
             Assert.Contains("class OrdersController extends Controller", controller);
             Assert.Contains("$this->authorize('view', $order);", controller);
@@ -151,6 +153,7 @@ namespace ZaltevikCoder.Tests
             Assert.Contains("Order::factory(50)->create();", Read(@"\database\seeders\OrdersSeeder.php"));
             AssertBefore(Read(@"\database\seeders\DatabaseSeeder.php"), "$this->call(OrdersSeeder::class);", "//<------ databaseSeeder↑");
             var factory = Read(@"\database\factories\OrderFactory.php");
+            Assert.Contains("use Illuminate\\Database\\Eloquent\\Factories\\Factory;", factory);
             Assert.Contains("class OrderFactory extends Factory", factory);
             Assert.Contains("'cover_id' => rand(1, 50),", factory);
             Assert.Contains("'paid_at' => $this->faker->dateTime(),", factory);
@@ -163,7 +166,7 @@ namespace ZaltevikCoder.Tests
             var api = Read(@"\docs\project_api.yaml");
             AssertBefore(api, "\n  - name: Order\n    description: 订单", "#<------ tags↑");
             Assert.Contains("\n  /orders:\n    get:", api);
-            Assert.Contains("\n  /orders/{id}:\n    get:", api);
+            Assert.Contains("\n  /orders/{id}:\n    parameters:\n      - name: id\n        in: path\n        type: integer\n        required: true\n    get:", api);
             AssertBefore(api, "\n              res: 0\n              mes: 1", "#<------ paths↑");
             AssertBefore(api, "      - 9: 取消", "#<------ parameters↑");
             Assert.Contains("\n  OrderStatus:\n    name: status\n", api);
@@ -175,9 +178,11 @@ namespace ZaltevikCoder.Tests
         public void FullBuildWithRealRelationsWritesTheRelationsThemselves()
         {
             var collection = Order();
+            collection.relationObjects.Add(NewRelation(collection.moduleObject, "GiftCard", Relation.TypeEnum.HasOneThrough));
             var setting = Setting(Models.Setting.ModuleRelationTypeEnum.RealRelation);
             Model.Build(collection, setting, true, Src);
             Migration.Build(collection, setting, true, Src);
+            Factory.Build(collection, setting, true, Src);
             Test.Build(collection, setting, true, Src);
 
             var model = Read(@"\app\Models\Order.php");
@@ -188,9 +193,13 @@ namespace ZaltevikCoder.Tests
             Assert.True(File.Exists(Src + @"\app\Models\Pivots\OrderTag.php"));
             Assert.False(HasMigration("_create_order_user_table.php"));
             Assert.True(HasMigration("_create_order_tag_table.php"));
+            Assert.Contains("$table->bigInteger('user_id')->index()->default(0)->comment('Users ID');", ReadMigration("_create_orders_table.php"));
+            Assert.Contains("'user_id' => function () {\r\n                return \\App\\Models\\User::factory()->create()->id;", Read(@"\database\factories\OrderFactory.php"));
             var unit = Read(@"\tests\Unit\OrderTest.php");
             Assert.Contains("public function order_belongs_to_user()", unit);
+            Assert.Contains("$user = create(\\App\\Models\\User::class);", unit);
             Assert.Contains("public function order_belongs_to_many_tags()", unit);
+            Assert.Contains("$this->assertEquals($order->gift_card->id, $giftCard->id);", unit);
         }
 
         [Fact]
@@ -229,7 +238,7 @@ namespace ZaltevikCoder.Tests
             Assert.Single(resource.Split("'user' =>").Skip(1));
 
             var request = Read(@"\app\Http\Requests\Api\OrderRequest.php");
-            AssertBefore(request, "'shop_id' => ['required', 'integer', new CheckOrderIdToOrder],", "\r\n                    //<------ relations↑");
+            AssertBefore(request, "'shop_id' => ['required', 'integer', 'exists:shops,id'],", "\r\n                    //<------ relations↑");
             AssertBefore(request, "'note' => 'sometimes|nullable|string',", "\r\n                    //<------ fields↑");
             AssertBefore(request, "'note' => '备注',", "\r\n            //<------ attributes↑");
             Assert.Single(request.Split("'title' => 'sometimes").Skip(1));
@@ -250,6 +259,26 @@ namespace ZaltevikCoder.Tests
             var files = Directory.GetFiles(_root).Length;
             Migration.Build(collection, setting, false, Src);
             Assert.Equal(files, Directory.GetFiles(_root).Length);
+        }
+
+        [Fact]
+        public void IncrementalBuildGivesAModelBuiltWithoutRelationsItsFirstRealRelations()
+        {
+            var collection = Order();
+            var relations = collection.relationObjects;
+            collection.relationObjects = new List<RelationObject>();
+            var setting = Setting(Models.Setting.ModuleRelationTypeEnum.RealRelation);
+            Model.Build(collection, setting, true, Src);
+            collection.moduleObject.build = Module.BuildEnum.BuildOver;
+            collection.fieldObjects.ForEach(f => f.build = Field.BuildEnum.BuildOver);
+            collection.relationObjects = relations;
+            Model.Build(collection, setting, false, Src);
+            Migration.Build(collection, setting, false, Src);
+
+            AssertBefore(Read(@"\app\Models\Order.php"), "with(['user', 'tags'", "])->coderOrder(");
+            var migration = ReadMigration("_add_user_to_orders_table.php");
+            Assert.Contains("$table->bigInteger('user_id')", migration);
+            Assert.Contains("$table->dropColumn(['user_id', ]);", migration);
         }
 
         [Fact]

@@ -249,7 +249,7 @@ namespace Build.Laravel.Windows
             var funcName = GetRelationsFuncName(moduleCollection.relationObjects);
             if (funcName.Length > 0)
             {
-                funcNameString = ", '" + funcName + "'";
+                funcNameString = (moduleCollection.relationObjects.Exists(ro => ro.build != Relation.BuildEnum.UnBuild) ? ", '" : "'") + funcName + "'";
             }
             else
             {

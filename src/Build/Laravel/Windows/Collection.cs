@@ -14,6 +14,7 @@ namespace Build.Laravel.Windows
 namespace App\Http\Resources\Collections;
 
 use App\Http\Resources\{moduleObject.name}Resource;
+use Illuminate\Http\Resources\Json\ResourceCollection;
 
 class {(global::Build.Helper.MakePlural(moduleObject.name))}Collection extends ResourceCollection
 {{

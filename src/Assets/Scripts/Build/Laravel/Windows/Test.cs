@@ -238,7 +238,7 @@ namespace Build.Laravel.Windows
             var snakelikeRelationName = MakeSnakelike(relationName);
 
             return "\n    public function " + snakelikeModuleName + "_belongs_to_" + snakelikeRelationName +
-                   "()\n    {\n        $" + smallHumpRelationName + " = create(" + relationName +
+                   "()\n    {\n        $" + smallHumpRelationName + " = create(\\App\\Models\\" + relationName +
                    "::class);\n        $" + smallHumpModuleName + " = create(" + bigHumpModuleName + "::class, ['" +
                    MakeSnakelike(relationName) + "_id' => $" + smallHumpRelationName +
                    "->id]);\n        $this->assertInstanceOf('Illuminate\\Database\\Eloquent\\Relations\\BelongsTo', $" +
@@ -301,7 +301,7 @@ namespace Build.Laravel.Windows
                    smallHumpModuleName + " = create(" + bigHumpModuleName + "::class);\n        $this->assertInstanceOf('Illuminate\\Database\\Eloquent\\Relations\\HasOneThrough', $" +
                    smallHumpModuleName + "->" + snakelikeRelationName + "());\n        $" + smallHumpRelationName + " = create(\\App\\Models\\" + relationName +
                    "::class);\n        $" + smallHumpModuleName + "->middleSync($" + smallHumpRelationName + ");\n        $this->assertEquals($" + smallHumpModuleName + "->" +
-                   smallHumpRelationName + "->count(), 1);\n    }";
+                   snakelikeRelationName + "->id, $" + smallHumpRelationName + "->id);\n    }";
         }
     }
 }

@@ -27,6 +27,7 @@ namespace Build.Laravel.Windows
                                     $"namespace Database\\Factories;\r\n" +
                                     "\r\n" +
                                     $"use App\\Models\\{moduleCollection.moduleObject.name};\r\n" +
+                                    "use Illuminate\\Database\\Eloquent\\Factories\\Factory;\r\n" +
                                     "\r\n" +
                                     $"class {moduleCollection.moduleObject.name}Factory extends Factory\r\n" +
                                     "{\r\n" +
@@ -97,9 +98,9 @@ namespace Build.Laravel.Windows
             {
                 switch (relationObject.type)
                 {
-                    case Relation.TypeEnum.HasOne:
-                        return "\r\n            '" + Helper.MakeSnakelike(relationObject.moduleObject.name) + "_id' => function () {\r\n" +
-                               "                return " + relationObject.moduleObject.name + "::factory()->create()->id;\r\n            },";
+                    case Relation.TypeEnum.BelongsTo:
+                        return "\r\n            '" + Helper.MakeSnakelike(relationObject.aimModuleObject.name) + "_id' => function () {\r\n" +
+                               "                return \\App\\Models\\" + relationObject.aimModuleObject.name + "::factory()->create()->id;\r\n            },";
                 }
             }
             return "";

@@ -111,7 +111,7 @@ namespace Build.Laravel.Windows
             {
                 moduleCollection.relationObjects.ForEach(ro =>
                 {
-                    if (ro.build == Relation.BuildEnum.UnBuild)
+                    if (ro.build == Relation.BuildEnum.UnBuild && ro.type == Relation.TypeEnum.BelongsTo)
                     {
                         if (firstField.Length == 0)
                         {
@@ -292,7 +292,7 @@ namespace Build.Laravel.Windows
         {
             switch (relationObject.type)
             {
-                case Relation.TypeEnum.HasOne:
+                case Relation.TypeEnum.BelongsTo:
                     return "\r\n            $table->bigInteger('" + Helper.MakeSnakelike(relationObject.aimModuleObject.name) + "_id')->index()->default(0)->comment('" + relationObject.aimModuleObject.description + " ID');";
             }
             return "";

@@ -250,6 +250,11 @@ namespace Build.Laravel.Windows
         private static string GetPathsShow(ModuleCollection moduleCollection)
         {
             string pathsShowString = "\n  /" + Helper.MakePlural(Helper.MakeSnakelike(moduleCollection.moduleObject.name)) + "/{id}:\n" +
+                                     "    parameters:\n" +
+                                     "      - name: id\n" +
+                                     "        in: path\n" +
+                                     "        type: integer\n" +
+                                     "        required: true\n" +
                                      "    get:\n" +
                                      "      tags:\n" +
                                      "        - " + moduleCollection.moduleObject.name + "\n" +

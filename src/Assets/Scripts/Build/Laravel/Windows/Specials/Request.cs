@@ -125,8 +125,8 @@ namespace Build.Laravel.Windows
                 if (ro.build == Relation.BuildEnum.UnBuild)
                 {
                     rs += "\r\n" +
-                          "                    '" + Helper.MakeSnakelike(ro.aimModuleObject.name) + "_id' => ['required', 'integer', new Check" +
-                          moduleCollection.moduleObject.name + "IdTo" + moduleCollection.moduleObject.name + "],";
+                          "                    '" + Helper.MakeSnakelike(ro.aimModuleObject.name) + "_id' => ['required', 'integer', 'exists:" +
+                          Helper.MakeSnakelike(Helper.MakePlural(ro.aimModuleObject.name)) + ",id'],";
                 }
             });
 
