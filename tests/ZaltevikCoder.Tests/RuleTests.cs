@@ -25,6 +25,15 @@ namespace ZaltevikCoder.Tests
             Assert.Equal("orderItem", Helper.MakeSmallHump("order_item"));
             Assert.Equal("order_item", Helper.MakeSnakelike("OrderItem"));
             Assert.Equal("oi", Helper.MakeAbbreviation("OrderItem"));
+            Assert.Equal("oi", Helper.MakeAbbreviation("order_item"));
+        }
+
+        [Fact]
+        public void RandomBooleanGivesBothValuesWithinOneSecond()
+        {
+            var values = new System.Collections.Generic.HashSet<bool>();
+            for (var i = 0; i < 100; i++) values.Add(Helper.RandomBoolean());
+            Assert.Equal(2, values.Count);
         }
 
         [Theory]

@@ -163,7 +163,7 @@ namespace Build
         /// </summary>
         public static string MakeAbbreviation(string name)
         {
-            name = Helper.MakeHump(name);
+            name = Helper.MakeBigHump(name);
             System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("([A-Z])");
             System.Text.RegularExpressions.MatchCollection match1 = regex.Matches(name);
             string matchString = "";
@@ -242,7 +242,7 @@ namespace Build
 
         public static bool RandomBoolean()
         {
-            return DateTime.Now.Second % 2 > 0;
+            return rd.Next(2) > 0;
         }
 
 
