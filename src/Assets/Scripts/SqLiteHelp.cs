@@ -79,9 +79,9 @@ public class SqLiteHelp
         switch (fieldTypeKey)
         {
             case FieldTypeEnum.String:
-                var stringtString = " CHAR(254)";
-                if (fieldDefault != null) stringtString += " DEFAULT \"" + fieldDefault + "\"";
-                return stringtString;
+                var stringString = " CHAR(254)";
+                if (fieldDefault != null) stringString += " DEFAULT \"" + fieldDefault + "\"";
+                return stringString;
             case FieldTypeEnum.Integer:
                 var integerString = " INTEGER NOT NULL DEFAULT \"";
                 if (fieldDefault != null)
@@ -302,9 +302,9 @@ public class SqLiteHelp
         return ExecuteQuery(queryString, new List<string>(values));
     }
 
-    public bool ExitItem(string tableName, string itemName, string itemValue)
+    public bool ExistItem(string tableName, string itemName, string itemValue)
     {
-        var isexit = false;
+        var isExist = false;
 
         _dbReader = ReadFullTable(tableName);
 
@@ -312,10 +312,10 @@ public class SqLiteHelp
             for (var i = 0; i < _dbReader.FieldCount; i++)
                 if (_dbReader.GetName(i) == itemName && _dbReader.GetValue(i).ToString() == itemValue)
                 {
-                    isexit = true;
+                    isExist = true;
                     break;
                 }
 
-        return isexit;
+        return isExist;
     }
 }

@@ -5,7 +5,7 @@ namespace Models
 {
 public class Model
 {
-    protected static Dictionary<string, string> GetDictionaryFormSqLiteDataReader(SqliteDataReader sqliteDataReader)
+    protected static Dictionary<string, string> GetDictionaryFromSqLiteDataReader(SqliteDataReader sqliteDataReader)
     {
         var dictionary = new Dictionary<string, string>();
 

@@ -60,7 +60,7 @@ namespace Models
             }
             SqLiteHelp connect = new SqLiteHelp();
             SqliteDataReader reader = connect.ReadSpecificData("modules", "id", moduleId.ToString());
-            var dictionary = Model.GetDictionaryFormSqLiteDataReader(reader);
+            var dictionary = Model.GetDictionaryFromSqLiteDataReader(reader);
             connect.CloseSqlConnection();
             return new ModuleObject
             {

@@ -46,7 +46,7 @@ namespace Models
         {
             SqLiteHelp connect = new SqLiteHelp();
             SqliteDataReader reader = connect.ReadSpecificData("projects", "id", projectId.ToString());
-            var dictionary = Model.GetDictionaryFormSqLiteDataReader(reader);
+            var dictionary = Model.GetDictionaryFromSqLiteDataReader(reader);
             connect.CloseSqlConnection();
             return new ProjectObject
             {

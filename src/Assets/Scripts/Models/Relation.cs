@@ -136,7 +136,7 @@ namespace Models
         {
             SqLiteHelp connect = new SqLiteHelp();
             SqliteDataReader reader = connect.ReadSpecificData("relations", "id", relationId.ToString());
-            var dictionary = Model.GetDictionaryFormSqLiteDataReader(reader);
+            var dictionary = Model.GetDictionaryFromSqLiteDataReader(reader);
             connect.CloseSqlConnection();
             return new RelationObject
             {

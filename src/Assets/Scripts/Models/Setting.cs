@@ -35,7 +35,7 @@ namespace Models
 
         private static Setting GetFromSqLite(SqliteDataReader sqliteDataReader)
         {
-            var dictionary = Model.GetDictionaryFormSqLiteDataReader(sqliteDataReader);
+            var dictionary = Model.GetDictionaryFromSqLiteDataReader(sqliteDataReader);
             return new Setting
             {
                 authorName = dictionary["author_name"],
@@ -48,7 +48,7 @@ namespace Models
         public static List<FieldObject> GetDefaultFields()
         {
             SqLiteHelp connect = new SqLiteHelp();
-            FieldObject[] fieldObjects = JsonUtility.FromJson<FieldsObject>(Model.GetDictionaryFormSqLiteDataReader(connect.Last("settings"))["default_fields"]).fieldObjects;
+            FieldObject[] fieldObjects = JsonUtility.FromJson<FieldsObject>(Model.GetDictionaryFromSqLiteDataReader(connect.Last("settings"))["default_fields"]).fieldObjects;
             connect.CloseSqlConnection();
             return fieldObjects.ToList();
         }

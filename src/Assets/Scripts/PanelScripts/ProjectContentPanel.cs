@@ -78,7 +78,7 @@ namespace PanelScripts
 				buildDropdown.GetComponent<Dropdown>().value = (int) BuildEnum.IncrementBuild;
 			}
 
-			foreach (ModulePosition modulePosition in GETLevelBox())
+			foreach (ModulePosition modulePosition in GetLevelBox())
 			{
 				GameObject gameObject = GetLinkGameObject(modulePosition.link).GetComponent<ModuleLinkBox>().PutModuleButton(modulePosition);
 				_moduleButtons.Add(gameObject);
@@ -110,7 +110,7 @@ namespace PanelScripts
 			}
 		}
 
-		private List<ModulePosition> GETLevelBox()
+		private List<ModulePosition> GetLevelBox()
 		{
 			SqLiteHelp sqLiteHelp = new SqLiteHelp();
 			List<ModuleObject> moduleObjects = Project.GetModuleList(projectObject.id);
@@ -144,7 +144,7 @@ namespace PanelScripts
 									{
 										mp.independent = false;
 										mp.link = aimRelationObject.link;
-										mp.level = aimRelationObject.level + GETLevelVariation(relationObject.type);
+										mp.level = aimRelationObject.level + GetLevelVariation(relationObject.type);
 
 										if (aimRelationObject.independent)
 										{
@@ -166,7 +166,7 @@ namespace PanelScripts
 																	{
 																		t.independent = false;
 																		t.link = mp.link;
-																		t.level = mp.level - GETLevelVariation(relationObject.type);
+																		t.level = mp.level - GetLevelVariation(relationObject.type);
 																	}
 																}
 											);
@@ -195,7 +195,7 @@ namespace PanelScripts
 			return modulePositions;
 		}
 
-		private int GETLevelVariation(Relation.TypeEnum type)
+		private int GetLevelVariation(Relation.TypeEnum type)
 		{
 			switch (type)
 			{

@@ -15,7 +15,7 @@ namespace Build.Laravel
     {
         private ProjectContentPanel _projectContentPanel;
         private SqLiteHelp _sqLiteHelp;
-        private CommandRunner _crg;
+        private CommandRunner _gitRunner;
 
 
         /// <summary>
@@ -171,10 +171,10 @@ namespace Build.Laravel
 
 
             // 开始创建，从最基础的 Git 开始，先进行项目初始化
-            this._crg = new CommandRunner("git", projectSrc);
+            this._gitRunner = new CommandRunner("git", projectSrc);
             try
             {
-                this._crg.Run("version");
+                this._gitRunner.Run("version");
             }
             catch (System.Exception)
             {
@@ -227,7 +227,7 @@ namespace Build.Laravel
 
 
             // 先创建仓库
-            this._crg.Run("init");
+            this._gitRunner.Run("init");
             this.AddMessage(TextObject.TypeEnum.Info, "git init", "仓库初始化");
 
 
@@ -236,7 +236,7 @@ namespace Build.Laravel
 
 
             // 创建完成后，加入 git。
-            this._crg.GitCommit("add .gitignore");
+            this._gitRunner.GitCommit("add .gitignore");
             this.AddMessage(TextObject.TypeEnum.Info, "add .gitignore", "加入 git 忽略文件");
 
 
@@ -247,7 +247,7 @@ namespace Build.Laravel
 
 
             // 创建完成后，加入 git。
-            this._crg.GitCommit("init project");
+            this._gitRunner.GitCommit("init project");
             this.AddMessage(TextObject.TypeEnum.Success, "Project init complete!", "项目完成初始化!");
 
             return ResponseStatusEnum.Success;
@@ -261,9 +261,9 @@ namespace Build.Laravel
             // 模型开始创建
             this._projectCollection.moduleCollections.ForEach(mc =>
             {
-                this._crg.GitCommit("start for " + mc.moduleObject.name);
+                this._gitRunner.GitCommit("start for " + mc.moduleObject.name);
                 this.WindowsBuildModule(mc, projectSrc);
-                this._crg.GitCommit("build " + mc.moduleObject.name + " over");
+                this._gitRunner.GitCommit("build " + mc.moduleObject.name + " over");
             });
 
 

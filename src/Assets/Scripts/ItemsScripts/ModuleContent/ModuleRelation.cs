@@ -22,9 +22,9 @@ namespace ItemsScripts
 
             relationTypeGameObject.GetComponent<Dropdown>().value = typeValue;
 
-            Dropdown moduleDropdownDropdown = moduleListGameObject.GetComponent<Dropdown>();
-            moduleDropdownDropdown.options = dropdownModuleList;
-            moduleDropdownDropdown.value = currentModuleIndex;
+            Dropdown moduleDropdown = moduleListGameObject.GetComponent<Dropdown>();
+            moduleDropdown.options = dropdownModuleList;
+            moduleDropdown.value = currentModuleIndex;
         }
 
         private int GetIndexOfModule(int moduleId)

@@ -42,9 +42,9 @@ namespace Build.Laravel.Windows
         
         private static void FullBuild(ModuleCollection moduleCollection, string projectSrc, Setting setting)
         {
-            string bigHumpName = Helper.MakeSmallHump(moduleCollection.moduleObject.name);
+            string smallHumpName = Helper.MakeSmallHump(moduleCollection.moduleObject.name);
             string plurName = Helper.MakePlural(moduleCollection.moduleObject.name);
-            string snakeName = Helper.MakePlural(Helper.MakeSnakelike(bigHumpName));
+            string snakeName = Helper.MakePlural(Helper.MakeSnakelike(smallHumpName));
             
             string migrationContent = "<?php" +
                                       "\r\n" +
@@ -88,7 +88,7 @@ namespace Build.Laravel.Windows
                                 "     * @return void\r\n" +
                                 "     */\r\n" +
                                 "    public function down()\r\n    {\r\n" +
-                                $"        Schema::dropIfExists('" + snakeName + "');" +
+                                "        Schema::dropIfExists('" + snakeName + "');" +
                                 "\r\n" +
                                 "    }\r\n" +
                                 "}\r\n";
@@ -101,9 +101,9 @@ namespace Build.Laravel.Windows
         private static void IncrementBuild(ModuleCollection moduleCollection, string projectSrc, Setting setting)
         {
             Debug.Log("2212");
-            string bigHumpName = Helper.MakeSmallHump(moduleCollection.moduleObject.name);
+            string smallHumpName = Helper.MakeSmallHump(moduleCollection.moduleObject.name);
             string plurName = Helper.MakePlural(moduleCollection.moduleObject.name);
-            string snakeName = Helper.MakePlural(Helper.MakeSnakelike(bigHumpName));
+            string snakeName = Helper.MakePlural(Helper.MakeSnakelike(smallHumpName));
             string rfs = "";
             string firstField = "";
             List<string> fnList = new List<string>();
@@ -176,8 +176,8 @@ namespace Build.Laravel.Windows
                                 "     * @return void\r\n" +
                                 "     */\r\n" +
                                 "    public function down()\r\n    {\r\n" +
-                                $"        Schema::table('" + snakeName + "', function (Blueprint $table) {\r\n" +
-                                $"            $table->dropColumn([";
+                                "        Schema::table('" + snakeName + "', function (Blueprint $table) {\r\n" +
+                                "            $table->dropColumn([";
             
             migrationContent += "'" + string.Join("', '", fnList) + "', ";
             

@@ -29,21 +29,21 @@ namespace Build.OS.Windows
         private static bool CopyAllFiles(string baseFilePath, string src)
         {
             //原始目录
-            string kGlobaPath = Application.streamingAssetsPath + baseFilePath;
-            int kLength = kGlobaPath.Length;
+            string templatePath = Application.streamingAssetsPath + baseFilePath;
+            int templatePathLength = templatePath.Length;
 
 
             //原始目录的所有次级目录下的文件（包括次级目录）
-            foreach (var dir in Directory.GetDirectories(kGlobaPath, "*", SearchOption.AllDirectories))
+            foreach (var dir in Directory.GetDirectories(templatePath, "*", SearchOption.AllDirectories))
             {
-                string dirRoot = dir.Remove(0, kLength);
+                string dirRoot = dir.Remove(0, templatePathLength);
                 Directory.CreateDirectory(src + dirRoot);
             }
 
             //对原始目录的指定级目录的文件进行扫描并复制
-            foreach (string newPath in Directory.GetFiles(kGlobaPath, "*", SearchOption.AllDirectories))
+            foreach (string newPath in Directory.GetFiles(templatePath, "*", SearchOption.AllDirectories))
             {
-                string pathRoot = newPath.Remove(0, kLength);
+                string pathRoot = newPath.Remove(0, templatePathLength);
                 File.Copy(newPath, src + pathRoot, true);
             }
 

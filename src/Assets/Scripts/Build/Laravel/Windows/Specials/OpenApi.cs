@@ -304,7 +304,7 @@ namespace Build.Laravel.Windows
 
         private static string GetPathsUpdate(ModuleCollection moduleCollection)
         {
-            string pathsStoreString = "\n" +
+            string pathsUpdateString = "\n" +
                                       "    put:\n" +
                                       "      tags:\n" +
                                       "        - " + moduleCollection.moduleObject.name + "\n" +
@@ -319,7 +319,7 @@ namespace Build.Laravel.Windows
                 switch (fo.type)
                 {
                     case Field.TypeEnum.Storage:
-                        pathsStoreString += "\n" +
+                        pathsUpdateString += "\n" +
                                             "        - name: " + fo.name + "_id\n" +
                                             "          in: formData\n" +
                                             "          type: integer\n" +
@@ -330,14 +330,14 @@ namespace Build.Laravel.Windows
                                             "          description: " + fo.description + " 格式";
                         break;
                     case Field.TypeEnum.TinyInteger:
-                        pathsStoreString += "\n" +
+                        pathsUpdateString += "\n" +
                                             "        - $ref: \"#/parameters/" + moduleCollection.moduleObject.name + Helper.MakeBigHump(fo.name) + "\"";
                         break;
                     case Field.TypeEnum.Primary: break;
                     case Field.TypeEnum.Timestamps: break;
                     case Field.TypeEnum.SoftDelete: break;
                     default:
-                        pathsStoreString += "\n" +
+                        pathsUpdateString += "\n" +
                                             "        - name: " + fo.name + "\n" +
                                             "          in: formData\n" +
                                             "          type: " + GetFieldType(fo.type) + "\n" +
@@ -346,7 +346,7 @@ namespace Build.Laravel.Windows
                 }
             });
 
-            pathsStoreString += "\n" +
+            pathsUpdateString += "\n" +
                                 "      responses:\n" +
                                 "        200:\n" +
                                 "          description: 请求成功后返回的信息\n" +
@@ -362,23 +362,23 @@ namespace Build.Laravel.Windows
                 switch (fo.type)
                 {
                     case Field.TypeEnum.Storage:
-                        pathsStoreString += "\n              " + fo.name + ": http//hangzhou.oss.aliyun.com/" + Helper.RandomNumber() + "\n" +
+                        pathsUpdateString += "\n              " + fo.name + ": http//hangzhou.oss.aliyun.com/" + Helper.RandomNumber() + "\n" +
                                             "              " + fo.name + "_format: png";
                         break;
                     case Field.TypeEnum.Timestamps:
-                        pathsStoreString += "\n              created_at: " + GetFieldExample(fo.type) + "\n" + "              updated_at: " + GetFieldExample(fo.type);
+                        pathsUpdateString += "\n              created_at: " + GetFieldExample(fo.type) + "\n" + "              updated_at: " + GetFieldExample(fo.type);
                         break;
                     case Field.TypeEnum.Primary:
-                        pathsStoreString += "\n              " + fo.name + ": " + GetFieldExample(fo.type);
+                        pathsUpdateString += "\n              " + fo.name + ": " + GetFieldExample(fo.type);
                         break;
                     case Field.TypeEnum.SoftDelete: break;
                     default:
-                        pathsStoreString += "\n              " + fo.name + ": " + GetFieldExample(fo.type);
+                        pathsUpdateString += "\n              " + fo.name + ": " + GetFieldExample(fo.type);
                         break;
                 }
             });
 
-            return pathsStoreString;
+            return pathsUpdateString;
         }
 
         private static string GetPathsDestroy(ModuleCollection moduleCollection)
