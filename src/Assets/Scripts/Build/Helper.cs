@@ -254,7 +254,7 @@ namespace Build
 
         public static byte RandomByte()
         {
-            return RandomByte(0, 255);
+            return RandomByte(0, byte.MaxValue);
         }
 
 
@@ -266,7 +266,7 @@ namespace Build
 
         public static short RandomShort()
         {
-            return RandomShort(0, 32767);
+            return RandomShort(0, short.MaxValue);
         }
 
 

@@ -17,13 +17,13 @@ namespace ItemsScripts
         {
             while (maxLevel < modulePosition.level) {
                 maxLevel ++;
-                GameObject temporaryLevelBox = Instantiate(moduleLevelBox, Vector3.up, Quaternion.identity) as GameObject;
+                GameObject temporaryLevelBox = Instantiate(moduleLevelBox, Vector3.up, Quaternion.identity);
                 temporaryLevelBox.transform.SetParent(transform, false);
                 temporaryLevelBox.GetComponent<ModuleLevelBox>().id = maxLevel;
                 moduleLevelBoxGameObjects.Add(temporaryLevelBox);
             }
             GameObject existLevelBox = moduleLevelBoxGameObjects.Find(t => t.GetComponent<ModuleLevelBox>().id == modulePosition.level);
-            GameObject temporaryModuleButton = Instantiate(moduleButton, Vector3.up, Quaternion.identity) as GameObject;
+            GameObject temporaryModuleButton = Instantiate(moduleButton, Vector3.up, Quaternion.identity);
             temporaryModuleButton.transform.SetParent(existLevelBox.transform, false);
             temporaryModuleButton.GetComponent<ModuleButton>().SetValue(modulePosition);
             return temporaryModuleButton;

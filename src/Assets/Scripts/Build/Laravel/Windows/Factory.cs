@@ -24,7 +24,7 @@ namespace Build.Laravel.Windows
         {
             string factoryContent = "<?php\r\n" +
                                     "\r\n" +
-                                    $"namespace Database\\Factories;\r\n" +
+                                    "namespace Database\\Factories;\r\n" +
                                     "\r\n" +
                                     $"use App\\Models\\{moduleCollection.moduleObject.name};\r\n" +
                                     "use Illuminate\\Database\\Eloquent\\Factories\\Factory;\r\n" +

@@ -433,7 +433,7 @@ namespace Build.Laravel.Windows
                                Helper.MakeSnakelike(relationObject.aimModuleObject.name) + "(): \\Illuminate\\Database\\Eloquent\\Relations\\HasOneThrough" +
                                "\r\n    {" +
                                "\r\n        return $this->hasOneThrough(" +
-                               relationObject.aimModuleObject.name + $"::class, Pivots\\" + sortName + "::class," +
+                               relationObject.aimModuleObject.name + "::class, Pivots\\" + sortName + "::class," +
                                "\r\n            '" + Helper.MakeSnakelike(relationObject.moduleObject.name) +
                                "_id', 'id', 'id', '" + Helper.MakeSnakelike(relationObject.aimModuleObject.name) +
                                "_id');" +
@@ -446,7 +446,7 @@ namespace Build.Laravel.Windows
                                Helper.MakePlural(Helper.MakeSnakelike(relationObject.aimModuleObject.name)) + "(): \\Illuminate\\Database\\Eloquent\\Relations\\HasManyThrough" +
                                "\r\n    {" +
                                "\r\n        return $this->hasManyThrough(" +
-                               relationObject.aimModuleObject.name + $"::class, Pivots\\" + sortName + "::class," +
+                               relationObject.aimModuleObject.name + "::class, Pivots\\" + sortName + "::class," +
                                "\r\n            '" + Helper.MakeSnakelike(relationObject.moduleObject.name) +
                                "_id', 'id', 'id', '" + Helper.MakeSnakelike(relationObject.aimModuleObject.name) +
                                "_id');" +
@@ -482,7 +482,7 @@ namespace Build.Laravel.Windows
                                Helper.MakeSnakelike(relationObject.aimModuleObject.name) + "(): \\Illuminate\\Database\\Eloquent\\Relations\\HasOneThrough" +
                                "\r\n    {" +
                                "\r\n        return $this->hasOneThrough(" +
-                               relationObject.aimModuleObject.name + $"::class, Pivots\\" + sortName + "::class," +
+                               relationObject.aimModuleObject.name + "::class, Pivots\\" + sortName + "::class," +
                                "\r\n            '" + Helper.MakeSnakelike(relationObject.moduleObject.name) +
                                "_id', 'id', 'id', '" + Helper.MakeSnakelike(relationObject.aimModuleObject.name) +
                                "_id');" +
@@ -494,7 +494,7 @@ namespace Build.Laravel.Windows
                                Helper.MakePlural(Helper.MakeSnakelike(relationObject.aimModuleObject.name)) + "(): \\Illuminate\\Database\\Eloquent\\Relations\\HasManyThrough" +
                                "\r\n    {" +
                                "\r\n        return $this->hasManyThrough(" +
-                               relationObject.aimModuleObject.name + $"::class, Pivots\\" + sortName + "::class," +
+                               relationObject.aimModuleObject.name + "::class, Pivots\\" + sortName + "::class," +
                                "\r\n            '" + Helper.MakeSnakelike(relationObject.moduleObject.name) +
                                "_id', 'id', 'id', '" + Helper.MakeSnakelike(relationObject.aimModuleObject.name) +
                                "_id');" +
@@ -506,7 +506,7 @@ namespace Build.Laravel.Windows
                                Helper.MakePlural(Helper.MakeSnakelike(relationObject.aimModuleObject.name)) + "(): \\Illuminate\\Database\\Eloquent\\Relations\\HasManyThrough" +
                                "\r\n    {" +
                                "\r\n        return $this->hasManyThrough(" +
-                               relationObject.aimModuleObject.name + $"::class, Pivots\\" + sortName + "::class," +
+                               relationObject.aimModuleObject.name + "::class, Pivots\\" + sortName + "::class," +
                                "\r\n            '" + Helper.MakeSnakelike(relationObject.moduleObject.name) +
                                "_id', 'id', 'id', '" + Helper.MakeSnakelike(relationObject.aimModuleObject.name) +
                                "_id');" +
@@ -519,7 +519,7 @@ namespace Build.Laravel.Windows
                                Helper.MakeSnakelike(relationObject.aimModuleObject.name) + "(): \\Illuminate\\Database\\Eloquent\\Relations\\HasOneThrough" +
                                "\r\n    {" +
                                "\r\n        return $this->hasOneThrough(" +
-                               relationObject.aimModuleObject.name + $"::class, Pivots\\" + sortName + "::class," +
+                               relationObject.aimModuleObject.name + "::class, Pivots\\" + sortName + "::class," +
                                "\r\n            '" + Helper.MakeSnakelike(relationObject.moduleObject.name) +
                                "_id', 'id', 'id', '" + Helper.MakeSnakelike(relationObject.aimModuleObject.name) +
                                "_id');" +
@@ -531,7 +531,7 @@ namespace Build.Laravel.Windows
                                Helper.MakeSnakelike(relationObject.aimModuleObject.name) + "(): \\Illuminate\\Database\\Eloquent\\Relations\\HasOneThrough" +
                                "\r\n    {" +
                                "\r\n        return $this->hasOneThrough(" +
-                               relationObject.aimModuleObject.name + $"::class, Pivots\\" + sortName + "::class," +
+                               relationObject.aimModuleObject.name + "::class, Pivots\\" + sortName + "::class," +
                                "\r\n            '" + Helper.MakeSnakelike(relationObject.moduleObject.name) +
                                "_id', 'id', 'id', '" + Helper.MakeSnakelike(relationObject.aimModuleObject.name) +
                                "_id');" +
@@ -543,7 +543,7 @@ namespace Build.Laravel.Windows
                                Helper.MakePlural(Helper.MakeSnakelike(relationObject.aimModuleObject.name)) + "(): \\Illuminate\\Database\\Eloquent\\Relations\\HasManyThrough" +
                                "\r\n    {" +
                                "\r\n        return $this->hasManyThrough(" +
-                               relationObject.aimModuleObject.name + $"::class, Pivots\\" + sortName + "::class," +
+                               relationObject.aimModuleObject.name + "::class, Pivots\\" + sortName + "::class," +
                                "\r\n            '" + Helper.MakeSnakelike(relationObject.moduleObject.name) +
                                "_id', 'id', 'id', '" + Helper.MakeSnakelike(relationObject.aimModuleObject.name) +
                                "_id');" +
@@ -606,8 +606,6 @@ namespace Build.Laravel.Windows
                                            "\r\n        })";
                             break;
                     }
-
-                    searchString = searchString ?? "";
                 }
             });
 

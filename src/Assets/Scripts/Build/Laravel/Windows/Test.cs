@@ -31,7 +31,7 @@ namespace Build.Laravel.Windows
             snakelikeModuleNamePlural = MakePlural(snakelikeModuleName);
             todayDateTime = DateTime.Now.ToString("yyyy-MM-dd");
 
-            if (fullBuild || (int) moduleCollection.moduleObject.build == (int) Module.BuildEnum.UnBuild)
+            if (fullBuild || moduleCollection.moduleObject.build == Module.BuildEnum.UnBuild)
             {
                 FullBuild(moduleCollection, setting, projectSrc);
             }
