@@ -27,7 +27,6 @@ namespace PanelScripts
 
         private bool _setDataBool;
 
-        private int _moduleId;
         private int _projectId;
 
         public void Start()

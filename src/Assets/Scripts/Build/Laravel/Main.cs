@@ -14,7 +14,6 @@ namespace Build.Laravel
     public class Main
     {
         private ProjectContentPanel _projectContentPanel;
-        private SqLiteHelp _sqLiteHelp;
         private CommandRunner _gitRunner;
 
 
