@@ -22,6 +22,7 @@ namespace ZaltevikCoder.Tests
             Engine.RunFrame();
             new GameObject("InitDatabase").AddComponent<InitDatabase>();
             Engine.RunFrame();
+            Assert.Equal(0, Ui.OpenDatabaseFiles());
 
             Assert.Equal(new[] { "fields", "modules", "projects", "relations", "settings" },
                 Query("SELECT name FROM sqlite_master WHERE type = 'table' ORDER BY name"));

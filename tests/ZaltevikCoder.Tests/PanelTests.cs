@@ -67,6 +67,7 @@ namespace ZaltevikCoder.Tests
             screen = Ui.Do("press OnButtonClick@2");
             Assert.Equal("ProjectContentPanel(Clone)", Panel(screen));
             Assert.Contains("nameGameObject: [blog]", screen);
+            Assert.Equal(0, Ui.OpenDatabaseFiles());
         }
 
         [Fact]

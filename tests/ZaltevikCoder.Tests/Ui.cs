@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Example;
 using ItemsScripts;
 using UnityEngine;
@@ -40,6 +41,10 @@ namespace ZaltevikCoder.Tests
             }
             return boxes;
         }
+
+        /// <summary>How many handles this process still holds on the database file.</summary>
+        public static int OpenDatabaseFiles() =>
+            new DirectoryInfo("/proc/self/fd").GetFileSystemInfos().Count(f => f.LinkTarget?.EndsWith("quaviro-coder.db") == true);
 
         public static int Count(string name)
         {

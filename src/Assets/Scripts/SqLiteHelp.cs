@@ -152,6 +152,12 @@ public class SqLiteHelp
 
     private SqliteDataReader ExecuteQuery(string sqlQuery)
     {
+        if (_dbReader != null)
+            _dbReader.Dispose();
+
+        if (_dbCommand != null)
+            _dbCommand.Dispose();
+
         _dbCommand = _dbConnection.CreateCommand();
 
         _dbCommand.CommandText = sqlQuery;
@@ -163,6 +169,12 @@ public class SqLiteHelp
 
     private SqliteDataReader ExecuteQuery(string sqlQuery, List<string> parameters)
     {
+        if (_dbReader != null)
+            _dbReader.Dispose();
+
+        if (_dbCommand != null)
+            _dbCommand.Dispose();
+
         _dbCommand = _dbConnection.CreateCommand();
 
         _dbCommand.CommandText = sqlQuery;

@@ -108,6 +108,7 @@ namespace PanelScripts
 					);
 				}
 			}
+			sqL.CloseSqlConnection();
 		}
 
 		private List<ModulePosition> GetLevelBox()
