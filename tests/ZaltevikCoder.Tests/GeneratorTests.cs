@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Build.Laravel.Windows;
 using Build.OS.Windows;
 using Models;
@@ -24,7 +25,7 @@ namespace ZaltevikCoder.Tests
         private string Read(string path) => File.ReadAllText(Src + path);
 
         private string ReadMigration(string suffix) =>
-            File.ReadAllText(Assert.Single(Directory.GetFiles(_root), f => Path.GetFileName(f).StartsWith(@"shop\database\migrations\") && f.EndsWith(suffix)));
+            File.ReadAllText(Assert.Single(Directory.GetFiles(_root), f => Regex.IsMatch(Path.GetFileName(f), @"^shop\\database\\migrations\\\d{4}_\d\d_\d\d_\d{6}_") && f.EndsWith(suffix)));
 
         private bool HasMigration(string suffix) => Directory.GetFiles(_root).Any(f => f.EndsWith(suffix));
 
@@ -128,6 +129,7 @@ namespace ZaltevikCoder.Tests
             Assert.Contains("class OrdersController extends Controller", controller);
             Assert.Contains("$this->authorize('view', $order);", controller);
             Assert.Contains("@author Ann", controller);
+            Assert.Contains("Order::create(array_filter($request->all(), function ($value) { return $value !== null; }));", controller);
 
             var request = Read(@"\app\Http\Requests\Api\OrderRequest.php");
             Assert.Contains("'user_id' => ['required', 'integer', 'exists:users,id'],", request);
@@ -171,6 +173,8 @@ namespace ZaltevikCoder.Tests
             AssertBefore(api, "      - 9: 取消", "#<------ parameters↑");
             Assert.Contains("\n  OrderStatus:\n    name: status\n", api);
             Assert.Contains("\n  Order:\n    description: 订单\n    type: object\n", api);
+            Assert.Contains("\n      user:\n        $ref: \"#/definitions/User\"\n      tags:\n        type: array\n        items:\n          $ref: \"#/definitions/Tag\"", api);
+            Assert.Equal(3, api.Split("\n              cover: http://hangzhou.oss.aliyun.com/").Length - 1);
             AssertBefore(api, "\n  OrderStatusEnum:\n    description: |\n      订单状态\n      - 1: 正常\n      - 9: 关闭\n    type: integer", "#<------ definitions↑");
         }
 
@@ -200,6 +204,16 @@ namespace ZaltevikCoder.Tests
             Assert.Contains("$user = create(\\App\\Models\\User::class);", unit);
             Assert.Contains("public function order_belongs_to_many_tags()", unit);
             Assert.Contains("$this->assertEquals($order->gift_card->id, $giftCard->id);", unit);
+        }
+
+        [Fact]
+        public void FullBuildOfAModuleWithNothingFillableWritesAnEmptyFillable()
+        {
+            var collection = Order();
+            collection.fieldObjects.RemoveAll(f => f.type != Field.TypeEnum.Primary && f.type != Field.TypeEnum.Timestamps && f.type != Field.TypeEnum.SoftDelete);
+            Model.Build(collection, Setting(Models.Setting.ModuleRelationTypeEnum.AllForMiddle), true, Src);
+
+            Assert.Contains("protected $fillable = [];//<------ fillable↑", Read(@"\app\Models\Order.php"));
         }
 
         [Fact]

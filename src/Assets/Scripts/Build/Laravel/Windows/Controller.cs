@@ -76,7 +76,7 @@ class {collectModelName}Controller extends Controller
     public function store({moduleObject.name}Request $request): \Illuminate\Http\JsonResponse
     {{
         $this->authorize('create', {moduleObject.name}::class);
-        ${checkModuleName} = {moduleObject.name}::create(array_filter($request->all()));
+        ${checkModuleName} = {moduleObject.name}::create(array_filter($request->all(), function ($value) {{ return $value !== null; }}));
         return (new {moduleObject.name}Resource({moduleObject.name}::find(${checkModuleName}->id)))->response()->setStatusCode(201);
     }}
 

@@ -93,7 +93,7 @@ namespace Build.Laravel.Windows
                                 "    }\r\n" +
                                 "}\r\n";
 
-            FileHelper.CreateNewFile(projectSrc + "\\database\\migrations\\" + DateTime.Today.ToString("yyyy_MM_dd_") + $"{_localSecond}_create_" + snakeName + "_table.php", migrationContent);
+            FileHelper.CreateNewFile(projectSrc + "\\database\\migrations\\" + DateTime.Today.ToString("yyyy_MM_dd_") + $"{_localSecond:D6}_create_" + snakeName + "_table.php", migrationContent);
 
             _localSecond++;
         }
@@ -187,7 +187,7 @@ namespace Build.Laravel.Windows
                                 "    }\r\n" +
                                 "}\r\n";
             
-            FileHelper.CreateNewFile(projectSrc + "\\database\\migrations\\" + DateTime.Today.ToString("yyyy_MM_dd_") + $"{_localSecond}_add_" + Helper.MakeSnakelike(firstField) + "_to_" + snakeName + "_table.php", migrationContent);
+            FileHelper.CreateNewFile(projectSrc + "\\database\\migrations\\" + DateTime.Today.ToString("yyyy_MM_dd_") + $"{_localSecond:D6}_add_" + Helper.MakeSnakelike(firstField) + "_to_" + snakeName + "_table.php", migrationContent);
         
             _localSecond++;
         }
@@ -283,7 +283,7 @@ namespace Build.Laravel.Windows
                                    "        Schema::dropIfExists('" + Helper.MakeSnakelike(moduleName) + "');\r\n" +
                                    "    }\r\n" +
                                    "}\r\n";
-            FileHelper.CreateNewFile(projectSrc + "\\database\\migrations\\" + DateTime.Today.ToString("yyyy_MM_dd_") + $"{_localSecond}_create_" + Helper.MakeSnakelike(moduleName) + "_table.php", contentString);
+            FileHelper.CreateNewFile(projectSrc + "\\database\\migrations\\" + DateTime.Today.ToString("yyyy_MM_dd_") + $"{_localSecond:D6}_create_" + Helper.MakeSnakelike(moduleName) + "_table.php", contentString);
 
             _localSecond++;
         }

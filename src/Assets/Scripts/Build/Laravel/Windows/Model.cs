@@ -95,7 +95,7 @@ namespace Build.Laravel.Windows
 
             // ReSharper disable once RedundantStringFormatCall
             fileContent = fileContent +
-                          String.Format("'{0}', ", string.Join("', '", nameStrings)) +
+                          (nameStrings.Count > 0 ? String.Format("'{0}', ", string.Join("', '", nameStrings)) : "") +
                           // ReSharper disable once RedundantStringFormatCall
                           "];//<------ fillable↑" +
                           "\r\n" +

@@ -46,7 +46,9 @@ namespace Build.Laravel.Windows
             // definitions relation
             moduleCollection.relationObjects.ForEach(ro =>
             {
+                bool many = ro.type == Relation.TypeEnum.HasMany || ro.type == Relation.TypeEnum.BelongsToMany || ro.type == Relation.TypeEnum.HasManyThrough;
                 definitionsString += "\n      " + GetRelationName(ro.type, ro.aimModuleObject.name) + ":\n" +
+                                     (many ? "        type: array\n        items:\n  " : "") +
                                      "        $ref: \"#/definitions/" + ro.aimModuleObject.name + "\"";
             });
 
@@ -149,7 +151,7 @@ namespace Build.Laravel.Windows
                 {
                     case Field.TypeEnum.Storage:
                         pathsIndexString += "\n" +
-                                            "                  " + fo.name + ": http//hangzhou.oss.aliyun.com/" + Helper.RandomNumber() + "\n" +
+                                            "                  " + fo.name + ": http://hangzhou.oss.aliyun.com/" + Helper.RandomNumber() + "\n" +
                                             "                  " + fo.name + "_format: png";
                         break;
                     case Field.TypeEnum.Timestamps:
@@ -231,6 +233,10 @@ namespace Build.Laravel.Windows
             {
                 switch (fo.type)
                 {
+                    case Field.TypeEnum.Storage:
+                        pathsStoreString += "\n              " + fo.name + ": http://hangzhou.oss.aliyun.com/" + Helper.RandomNumber() + "\n" +
+                                            "              " + fo.name + "_format: png";
+                        break;
                     case Field.TypeEnum.Timestamps:
                         pathsStoreString += "\n              created_at: " + GetFieldExample(fo.type) + "\n" + "              updated_at: " + GetFieldExample(fo.type);
                         break;
@@ -279,7 +285,7 @@ namespace Build.Laravel.Windows
                 {
                     case Field.TypeEnum.Storage:
                         pathsShowString += "\n" +
-                                            "              " + fo.name + ": http//hangzhou.oss.aliyun.com/" + Helper.RandomNumber() + "\n" +
+                                            "              " + fo.name + ": http://hangzhou.oss.aliyun.com/" + Helper.RandomNumber() + "\n" +
                                             "              " + fo.name + "_format: png";
                         break;
                     case Field.TypeEnum.Timestamps:
@@ -362,7 +368,7 @@ namespace Build.Laravel.Windows
                 switch (fo.type)
                 {
                     case Field.TypeEnum.Storage:
-                        pathsUpdateString += "\n              " + fo.name + ": http//hangzhou.oss.aliyun.com/" + Helper.RandomNumber() + "\n" +
+                        pathsUpdateString += "\n              " + fo.name + ": http://hangzhou.oss.aliyun.com/" + Helper.RandomNumber() + "\n" +
                                             "              " + fo.name + "_format: png";
                         break;
                     case Field.TypeEnum.Timestamps:
