@@ -248,7 +248,7 @@ namespace Build
 
         public static char RandomChar()
         {
-            return Convert.ToChar(Convert.ToInt32(26 * rd.NextDouble() + 64));
+            return Convert.ToChar(Convert.ToInt32(25 * rd.NextDouble() + 65));
         }
 
 

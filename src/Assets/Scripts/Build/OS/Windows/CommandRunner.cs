@@ -26,10 +26,13 @@ namespace Build.OS.Windows
                 UseShellExecute = false,
                 WorkingDirectory = WorkingDirectory
             };
-            var process = new Process {StartInfo = startInfo};
-            process.Start();
-
-            return process.StandardOutput.ReadToEnd();
+            using (var process = new Process {StartInfo = startInfo})
+            {
+                process.Start();
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
         }
 
         public string GitCommit(string arguments)

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 using UnityEngine;
 
 namespace Build.OS.Windows
@@ -58,7 +57,7 @@ namespace Build.OS.Windows
 
         public static void CreateNewFile(string path, string fileContent)
         {
-            File.WriteAllText(path, fileContent, Encoding.Default);
+            File.WriteAllText(path, fileContent);
         }
 
         public static void InsertContentToFile(string path, List<FileInsertContent> fileInsertContents)
